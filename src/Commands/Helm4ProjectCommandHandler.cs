@@ -12,9 +12,9 @@ namespace PribeVo.Commands
     public class Helm4ProjectCommandHandler : IRequestHandler<Helm4ProjectCommand>
     {
         private IHelm helm;
-        private HelmReleasePlanner helmOperations;
+        private HelmOperations helmOperations;
 
-        public Helm4ProjectCommandHandler(IHelm helm, HelmReleasePlanner helmOperations)
+        public Helm4ProjectCommandHandler(IHelm helm, HelmOperations helmOperations)
         {
             this.helm = helm;
             this.helmOperations = helmOperations;
