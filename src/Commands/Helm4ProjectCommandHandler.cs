@@ -46,12 +46,20 @@ namespace PribeVo.Commands
                 helm4ProjectConfig,  
                 packageJson,
                 projectRoot,
+                request.WorkingDirectory,
                 envList);
 
             // Releases are handled in the planner's order, and PlanOnly is passed to every call.
             foreach (var helmRelease in plan)
             {
-                helm.Template(helmRelease, request.PlanOnly);
+                if (request.Command == HelmCommand.Install)
+                {
+                    helm.Install(helmRelease, request.PlanOnly);
+                }
+                else
+                {
+                    helm.Template(helmRelease, request.PlanOnly);
+                }
             }
 
             return Unit.Task;

@@ -50,7 +50,7 @@ public class TemplateCommandHandler : IRequestHandler<TemplateCommand> {
 
     // Releases are rendered one at a time in plan order, and plan-only mode is passed through to
     // each call.
-    foreach(var hrd in helmOperations.GetExecutionPlan(helm4ProjectConfig, packageJson, monorepoRoot!, environments)) {
+    foreach(var hrd in helmOperations.GetExecutionPlan(helm4ProjectConfig, packageJson, monorepoRoot!, request.WorkingDirectory, environments)) {
       helm.Template(hrd, request.PlanOnly);
     } 
     

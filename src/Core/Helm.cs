@@ -5,6 +5,7 @@ namespace PribeVo.Core
     public interface IHelm
     {
         void Template(HelmReleaseDescription release, bool planOnly);
+        void Install(HelmReleaseDescription release, bool planOnly);
     }
 
     /// <summary>
@@ -15,7 +16,17 @@ namespace PribeVo.Core
     {
         public void Template(HelmReleaseDescription release, bool planOnly)
         {
-            var arguments = new List<string> { "helm", "template", Quote(release.ReleaseName), Quote(release.Chart) };
+            Run("template", release, planOnly);
+        }
+
+        public void Install(HelmReleaseDescription release, bool planOnly)
+        {
+            Run("install", release, planOnly);
+        }
+
+        private void Run(string command, HelmReleaseDescription release, bool planOnly)
+        {
+            var arguments = new List<string> { "helm", command, Quote(release.ReleaseName), Quote(release.Chart) };
             foreach (var component in release.SetComponents)
             {
                 arguments.Add(component switch
@@ -41,7 +52,7 @@ namespace PribeVo.Core
             process.WaitForExit();
             if (process.ExitCode != 0)
             {
-                throw new InvalidOperationException($"helm template {release.ReleaseName} failed with exit code {process.ExitCode}");
+                throw new InvalidOperationException($"helm {command} {release.ReleaseName} failed with exit code {process.ExitCode}");
             }
         }
 

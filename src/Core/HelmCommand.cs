@@ -1,11 +1,11 @@
 namespace PribeVo.Core
 {
     /// <summary>
-    /// The helm command named on the command line; every release is rendered with 'helm template'.
+    /// The helm command named on the command line and run for each release; 'template' when none is.
     /// </summary>
     public enum HelmCommand
     {
-        Install,
-        Template
+        Template,
+        Install
     }
 }

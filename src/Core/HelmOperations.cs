@@ -15,7 +15,7 @@ public class HelmOperations {
   private const string DefaultGateway = "us.gcr.io/example-project-dev/sample-grpc-gateway";
   private readonly ISerializer serializer = new SerializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
   // Returns a list of helm release descriptions.
-  public IList<HelmReleaseDescription> GetExecutionPlan(Helm4ProjectConfig helm4ProjectConfig, PackageJson packageJson, string monorepoRoot, IList<string> environmentKeys) {
+  public IList<HelmReleaseDescription> GetExecutionPlan(Helm4ProjectConfig helm4ProjectConfig, PackageJson packageJson, string monorepoRoot, string workingDirectory, IList<string> environmentKeys) {
     // Drops a leading npm scope such as "@acme/" so "@acme/orders" gives the image name "orders".
     var defaultImageName = Regex.Replace(packageJson.Name, "^@[a-z-]+/", "");
     return helm4ProjectConfig.Releases.Select(release => {
@@ -23,7 +23,7 @@ public class HelmOperations {
       // given.
       var chart = release.Value.Chart ?? helm4ProjectConfig.Chart ?? throw new ArgumentException("Chart name is required", "request");
       var result = new HelmReleaseDescription {
-        Chart = Path.GetFullPath(Regex.Replace(chart, "^//", _ => monorepoRoot + "/")),
+        Chart = Path.GetFullPath(Path.Combine(workingDirectory, Regex.Replace(chart, "^//", _ => monorepoRoot + "/"))),
         ReleaseName = release.Key,
         SetComponents = {
           new HelmReleaseDescription.SetProperty("deployment.image.repository", $"{DefaultGcrRepo}{Util.FirstValue(release.Value.ImageName, helm4ProjectConfig.ImageName, defaultImageName)}"),

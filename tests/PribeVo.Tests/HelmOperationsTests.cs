@@ -8,7 +8,7 @@ namespace PribeVo.Tests
     {
         private static HelmReleaseDescription Plan(Helm4ProjectConfig config, params string[] environments)
         {
-            return new HelmOperations().GetExecutionPlan(config, new PackageJson { Name = "@acme/orders-api" }, "/repo", environments).Single();
+            return new HelmOperations().GetExecutionPlan(config, new PackageJson { Name = "@acme/orders-api" }, "/repo", "/repo/services/api", environments).Single();
         }
 
         private static Helm4ProjectConfig Config(string chart, string imageName, Helm4ProjectConfig.Release release)

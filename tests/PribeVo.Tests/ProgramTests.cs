@@ -73,9 +73,9 @@ namespace PribeVo.Tests
             var result = Run("helm", "install", "-E", "dev", "--cwd", "{root}/services/api");
 
             Assert.Equal(0, result.ExitCode);
-            Assert.Contains($"helm template orders-api {root}/charts/service", result.Out);
+            Assert.Contains($"helm install orders-api {root}/charts/service", result.Out);
             Assert.Contains("replicas: 2\n# values from /dev/fd/63\nenv: shared\n# values from /dev/fd/62\nport: 8080\n", result.Out);
-            Assert.Contains($"helm template orders-worker {root}/charts/worker", result.Out);
+            Assert.Contains($"helm install orders-worker {root}/charts/worker", result.Out);
         }
 
         [Theory]
@@ -83,7 +83,7 @@ namespace PribeVo.Tests
         [InlineData("Required option 'E, environment' is missing.", "helm", "--cwd", "{root}/services/api")]
         [InlineData("helm4project.yaml", "helm", "-E", "dev", "--cwd", "{root}/services/empty", "-p")]
         [InlineData("Chart name is required", "helm", "-E", "dev", "--cwd", "{root}/services/nochart", "-p")]
-        [InlineData("helm template orders-api failed", "helm", "-E", "prod", "--cwd", "{root}/services/api")]
+        [InlineData("helm template orders-api failed", "helm", "template", "-E", "prod", "--cwd", "{root}/services/api")]
         public void Errors_ExitOneWithTheMessage(string message, params string[] args)
         {
             var result = Run(args);
