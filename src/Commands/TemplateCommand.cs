@@ -50,8 +50,8 @@ public class TemplateCommandHandler : IRequestHandler<TemplateCommand> {
 
     // Releases are rendered one at a time in plan order, and plan-only mode is passed through to
     // each call.
-    foreach(var hrd in helmOperations.GetExecutionPlan(helm4ProjectConfig, packageJson, monorepoRoot!, request.WorkingDirectory, environments)) {
-      helm.Template(hrd, request.PlanOnly);
+    foreach(var helmRelease in helmOperations.GetExecutionPlan(helm4ProjectConfig, packageJson, monorepoRoot!, request.WorkingDirectory, environments)) {
+      helm.Template(helmRelease, request.PlanOnly);
     } 
     
     return Unit.Task;
