@@ -1,10 +1,8 @@
 using CommandLine;
 using MediatR;
-using PribeVo.Core;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PribeVo.Files;
 
 namespace PribeVo.Commands
 {

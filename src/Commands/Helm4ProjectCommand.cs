@@ -1,7 +1,6 @@
 using CommandLine.Text;
 using CommandLine;
 using MediatR;
-using System.IO.IsolatedStorage;
 using PribeVo.Core;
 
 namespace PribeVo.Commands

@@ -1,7 +1,6 @@
 using MediatR;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Enumeration;
 using System.Threading;
 using System.Threading.Tasks;
 using PribeVo.Core;

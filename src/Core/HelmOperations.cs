@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 using PribeVo.Files;
 using YamlDotNet.Serialization;
 using YamlDotNet.Serialization.NamingConventions;
-using File = System.IO.File;
 
 namespace PribeVo.Core;
 

@@ -1,5 +1,3 @@
-using PribeVo.Files;
-
 namespace PribeVo.Core
 {
     public class HelmReleaseBuilder
